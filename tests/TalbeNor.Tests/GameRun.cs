@@ -18,7 +18,7 @@ namespace TalbeNor.Tests
         /// <summary>
         /// The script that reaches the main menu: the splash fades, then the menus load.
         /// </summary>
-        public const string ToMenu = "200\n60\n";
+        public const string ToMenu = "300\n";
 
         /// <summary>
         /// From the main menu into flight: Play, then the loading and the screen transition.
