@@ -37,19 +37,29 @@ namespace TalbeNor.Tests
             return Run(new StringReader(sScript), sHome, bTrial);
         }
 
+        /// <summary>
+        /// What the running game has written so far.
+        /// </summary>
+        public static StringWriter Output;
+
+        /// <summary>
+        /// The game of the last run, for reading back what it loaded.
+        /// </summary>
+        public static Game1 LastGame;
+
         public static string Run(TextReader input, string sHome = null, bool bTrial = true)
         {
             TextReader oldIn = Console.In;
             TextWriter oldOut = Console.Out;
             string oldHome = Environment.GetEnvironmentVariable("HOME");
-            StringWriter output = new StringWriter();
+            StringWriter output = Output = new StringWriter();
             try
             {
                 Environment.SetEnvironmentVariable("HOME", sHome ?? NewHome());
                 Guide.SimulateTrialMode = bTrial;
                 Console.SetIn(input);
                 Console.SetOut(output);
-                using (Game1 game = new Game1())
+                using (Game1 game = LastGame = new Game1())
                 {
                     game.Run();
                 }
