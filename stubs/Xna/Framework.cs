@@ -328,18 +328,10 @@ namespace Microsoft.Xna.Framework
         public TimeSpan TotalGameTime { get { return m_TotalGameTime; } }
     }
 
+    /// <summary>Handed to content managers; nothing registers a service in the game.</summary>
     public class GameServiceContainer : IServiceProvider
     {
-        private Dictionary<Type, object> m_Services = new Dictionary<Type, object>();
-
-        public void AddService(Type type, object provider) { m_Services.Add(type, provider); }
-
-        public object GetService(Type type)
-        {
-            object service;
-            m_Services.TryGetValue(type, out service);
-            return service;
-        }
+        public object GetService(Type type) { return null; }
     }
 
     public class GameComponent
