@@ -107,9 +107,8 @@ namespace TalbeNor
 
             // Set defaults
             FOV = m_fFOV;
-            // Init replaces the constructor's target of (0,0,-1) with the origin. Position also
-            // starts at zero, so one of them must move before Update builds the look-at.
-            m_v3fTarget = Vector3.Zero;
+            // The target starts one unit down -Z from the position, so the look-at is valid at once.
+            m_v3fTarget = Position - Vector3.UnitZ;
             UpVector = Vector3.UnitY;
 
             // PAY PENULTIMATE HOMAGE TO THE ALMIGHTY ERROR RETURN CODE

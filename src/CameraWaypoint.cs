@@ -127,11 +127,14 @@ namespace TalbeNor
             Position = dummyPosition.Transform.Translation;
             m_v3fTarget = dummyTarget.Transform.Translation;
 
-            bRetVal = AddWayPoint(dummyPosition, dummyTarget);
-            m_LastWayPoint = m_aWayPoints[0];
+            // A failed base initialisation still fails the camera once the waypoint is added.
+            bRetVal = AddWayPoint(dummyPosition, dummyTarget) && bRetVal;
             m_bIsMoving = false;
             if (bRetVal)
+            {
+                m_LastWayPoint = m_aWayPoints[0];
                 FOV = m_aWayPoints[0].m_fFov;
+            }
             return bRetVal;
         }
 
@@ -165,12 +168,12 @@ namespace TalbeNor
             wpt.m_v3fPosition = dummyPosition.Transform.Translation;
             wpt.m_v3fTarget = dummyTarget.Transform.Translation;
             wpt.m_bStop = false;
-            wpt.m_fFov = -90;
+            wpt.m_fFov = FOV;
 
             /// The FOV is read from the fifth component of the name, if present
             string sTemp = dummyPosition.Name;
             // For a name like camera_1_2_target_45 the fifth component is 45. Names with fewer
-            // than five components keep -90 and skip the range check.
+            // than five components keep the camera's current FOV and skip the range check.
             string[] sElements = sTemp.Split('_');
             if (sElements.Length > 4)
             {
@@ -242,12 +245,13 @@ namespace TalbeNor
                 Vector3 v3fDesiredTarget = m_aWayPoints[m_iCurrentWaypoint].m_v3fTarget;
                 // Steps are a fraction of the full leg, not of the remaining distance. A 10-unit
                 // leg at speed 1 and 1/60 s advances about 0.17 units per frame, and arrival is
-                // detected only when a step lands within 0.1 of the waypoint.
+                // detected when a step lands within 0.1 of the waypoint or passes it.
                 Position += (v3fDesiredPos - m_LastWayPoint.m_v3fPosition) * fElapsedSec * m_fMovingSpeed;
                 m_v3fTarget += (v3fDesiredTarget - m_LastWayPoint.m_v3fTarget) * fElapsedSec * m_fMovingSpeed;
                 // Only the position is tested; the target just moves by the same fraction of its
                 // own leg.
-                if (Vector3.Distance(Position, v3fDesiredPos) < 0.1f)
+                if (Vector3.Distance(Position, v3fDesiredPos) < 0.1f ||
+                    Vector3.Distance(Position, m_LastWayPoint.m_v3fPosition) >= Vector3.Distance(v3fDesiredPos, m_LastWayPoint.m_v3fPosition))
                 {
                     // At target, move to next,or stop moving
                     if (m_aWayPoints.Count == 1)

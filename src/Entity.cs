@@ -70,9 +70,7 @@ namespace TalbeNor
         {
             // Modulate velocity by acceleration and position by velocity 
             m_v3fVelocity += m_v3fAcceleration * fElapsedSec;
-            // Only acceleration is scaled by elapsed time. Velocity is added once per call, so it
-            // acts as a per-update step rather than a per-second rate.
-            m_v3fPosition += m_v3fVelocity;
+            m_v3fPosition += m_v3fVelocity * fElapsedSec;
         }
 
         public virtual void AddRotation(Vector3 v3fRotation)

@@ -71,11 +71,6 @@ namespace TalbeNor
                 return;
             }
 
-            // The pause menu's Restart closes it without clearing Paused: once the game has the
-            // focus again nothing holds it.
-            if (IsActive)
-                ScreenManager.Paused = false;
-
             if (!ScreenManager.Paused)
             {
                 m_GMPlay.Update((float)gameTime.ElapsedGameTime.TotalSeconds);

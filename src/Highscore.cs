@@ -31,7 +31,8 @@ namespace TalbeNor
             {
                 if (str == null)
                     return false;
-                string[] entries = str.Split(';');
+                // The message, last, keeps any ';' of its own.
+                string[] entries = str.Split(new char[] { ';' }, 5);
                 if (entries.Length != 5)
                     return false;
                 // A parse failure below is caught and returns false. Fields assigned before it

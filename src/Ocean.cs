@@ -112,6 +112,7 @@ namespace TalbeNor
             OceanVerts[4] = OceanVerts[1];
             OceanVerts[5] = new VertexPositionTexture(new Vector3(m_fFar, 0, m_fFar), new Vector2(1, 1));
 
+            OceanVD.Dispose();
             OceanVD = new VertexDeclaration(m_Graphics, VertexPositionTexture.VertexElements);
         }
 

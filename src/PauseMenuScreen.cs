@@ -94,9 +94,9 @@ namespace TalbeNor
                 m_GameMode.StartNewGame();
             }
             
-            // Calls MenuScreen.OnCancel directly, skipping the override above, so Paused is not
-            // reset here. ControllingPlayer must be set, since .Value throws on null.
-            base.OnCancel(ControllingPlayer.Value);
+            // Closes through the override above, so the restarted game is unpaused, for the
+            // player who chose the entry.
+            OnCancel(e.PlayerIndex);
 
         }
 

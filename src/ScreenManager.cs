@@ -248,6 +248,13 @@ namespace TalbeNor
                 screen.UnloadContent();
             }
 
+            // The screens' game modes hold the banks, so they go after the screens.
+            m_SoundBankInterface.Dispose();
+            m_WaveBankInterface.Dispose();
+            m_SoundBankGameplay.Dispose();
+            m_WaveBankGameplay.Dispose();
+            m_AudioEngine.Dispose();
+
             // Signed-in Gamer sign-out handler
             Microsoft.Xna.Framework.GamerServices.SignedInGamer.SignedOut -=
                 new EventHandler<SignedOutEventArgs>(SignedInGamer_SignedOut);

@@ -249,9 +249,9 @@ namespace TalbeNor
                         List<ModelBone> cameraPositions = m_Scene.GetDummiesStartedWith(sTemp + "_pos");
                         List<ModelBone> cameraTargets = m_Scene.GetDummiesStartedWith(sTemp + "_tar");
 
-                        // With unequal position and target counts the pass stops at once and no
-                        // camera is made for that name.
-                        bReturn = (cameraPositions.Count == cameraTargets.Count);
+                        // With unequal position and target counts, or none, the pass stops at once
+                        // and no camera is made for that name.
+                        bReturn = (cameraPositions.Count == cameraTargets.Count) && cameraPositions.Count > 0;
                         if (bReturn)
                         {
                             CameraWaypoint cw = (CameraWaypoint) AddCamera( ECameraType.CAMERA_TYPE_WAYPOINT );
@@ -284,7 +284,7 @@ namespace TalbeNor
             }
 
             // by default, the first camera if there's no default
-            if ( m_CurrentCamera == null )
+            if ( m_CurrentCamera == null && m_aCameras.Count > 0 )
             {
                 m_CurrentCamera = m_aCameras[0];
             }

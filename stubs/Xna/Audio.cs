@@ -12,14 +12,16 @@ namespace Microsoft.Xna.Framework.Audio
         public void Dispose() { }
     }
 
-    public class WaveBank
+    public class WaveBank : IDisposable
     {
         public WaveBank(AudioEngine audioEngine, string nonStreamingWaveBankFilename) { }
+        public void Dispose() { }
     }
 
-    public class SoundBank
+    public class SoundBank : IDisposable
     {
         public SoundBank(AudioEngine audioEngine, string filename) { }
         public void PlayCue(string name) { }
+        public void Dispose() { }
     }
 }
