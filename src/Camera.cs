@@ -39,7 +39,7 @@ namespace TalbeNor
         public string GetStereoTextureName(ECameraStereoFormat eFormat)
         {
             int iFormat = (int)eFormat;
-            int iLimit = 6;
+            int iLimit = (int)ECameraStereoFormat.STEREO_MAX_FORMATS;
             // An out-of-range format gets this message instead of a name; 7 gives
             // "INVALID_TEXTURE_FORMAT BETWEEN 0 AND 6; RECEIVED 7". Both come back as plain
             // strings.

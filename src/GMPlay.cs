@@ -155,7 +155,7 @@ namespace TalbeNor
 
                 // Six icons, one per stereo format enum value; the draw code indexes this list by
                 // the current format.
-                int iNumStereoFormats = 6;
+                int iNumStereoFormats = (int)ECameraStereoFormat.STEREO_MAX_FORMATS;
                 m_aStereoTextures = new List<Texture2D>(iNumStereoFormats);
                 for (int i = 0; i < iNumStereoFormats; i++)
                 {
