@@ -80,9 +80,9 @@ namespace TalbeNor
         public override void Draw(GameTime gameTime)
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            SpriteFont font, font2;
+            SpriteFont font, fontSmall;
             font = ScreenManager.Font;
-            font2 = ScreenManager.FontSmall;
+            fontSmall = ScreenManager.FontSmall;
             // Darkens the back buffer before the sprite batch starts, so the background image and
             // text are drawn over it.
             ScreenManager.FadeBackBufferToBlack(TransitionAlpha * 2 / 3);
@@ -121,12 +121,12 @@ namespace TalbeNor
             // Draw the message
             string line = "All your ships are belong to us...";
 
-            titleSize = font2.MeasureString(line);
+            titleSize = fontSmall.MeasureString(line);
             // Centred horizontally, 50 pixels above the bottom of the title-safe area, with a
             // one-pixel shadow.
             titlePosition = new Vector2(viewportSize.X / 2 - titleSize.X / 2, viewport.TitleSafeArea.Bottom - 50);
-            spriteBatch.DrawString(font2, line, titlePosition + Vector2.One, colordark);
-            spriteBatch.DrawString(font2, line, titlePosition, new Color(Color.Khaki, TransitionAlpha));
+            spriteBatch.DrawString(fontSmall, line, titlePosition + Vector2.One, colordark);
+            spriteBatch.DrawString(fontSmall, line, titlePosition, new Color(Color.Khaki, TransitionAlpha));
 
             //TOUCH PRESS...
             spriteBatch.End();
@@ -137,13 +137,13 @@ namespace TalbeNor
             // 1.05 seconds.
             float pulsate = (float)Math.Sin(time * 6) + 1;
             float scale = 0.5f + pulsate * 0.05f; 
-            float scale2 = 0.75f; 
+            float scaleSmall = 0.75f; 
             Vector2 viewportCenter = viewportSize / 2;
             float y = viewportCenter.Y + backTexture.Height / 2;
 
             Vector2 textPosition, textOrigin;
-            Color color3 = new Color(255, 255, 255, TransitionAlpha);
-            SpriteFont font3 = ScreenManager.FontButtons;
+            Color buttonColor = new Color(255, 255, 255, TransitionAlpha);
+            SpriteFont fontButtons = ScreenManager.FontButtons;
 
             spriteBatch.Begin();
 
@@ -157,23 +157,23 @@ namespace TalbeNor
 
             // Using half the glyph size as origin keeps it centred on textPosition while the scale
             // pulses.
-            textOrigin = font3.MeasureString("'") / 2f;
+            textOrigin = fontButtons.MeasureString("'") / 2f;
             // The glyph sits 40 pixels plus a quarter of its height above the safe-area bottom.
             // Line 150 puts Continue 40 pixels lower, a quarter glyph height above that bottom.
             textPosition.Y = safe_rect.Bottom - (p_height) - (textOrigin.Y / 2);
 
 
-            spriteBatch.DrawString(font3, "'",
-                                   textPosition, color3, 0,
+            spriteBatch.DrawString(fontButtons, "'",
+                                   textPosition, buttonColor, 0,
                                    textOrigin, scale, SpriteEffects.None, 0);
 
             line = "Continue";
             textOrigin = font.MeasureString(line) / 2f;
             textPosition.Y = textPosition.Y + (p_height);
             spriteBatch.DrawString(font, line, textPosition + Vector2.One, new Color(0, 0, 0, TransitionAlpha),
-                                   0, textOrigin, scale2, SpriteEffects.None, 0);
-            spriteBatch.DrawString(font, line, textPosition, color3, 0,
-                                   textOrigin, scale2, SpriteEffects.None, 0);
+                                   0, textOrigin, scaleSmall, SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, line, textPosition, buttonColor, 0,
+                                   textOrigin, scaleSmall, SpriteEffects.None, 0);
 
 
             spriteBatch.End();

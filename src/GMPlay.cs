@@ -877,11 +877,11 @@ namespace TalbeNor
 
                 // An item passed by the player (or within 10 of it) is handled at once; only a
                 // near one gives its reward.
-                bool bIsBehing = item.GetPosition().Z > (m_Player.GetPosition().Z - 5.0f);
+                bool bIsBehind = item.GetPosition().Z > (m_Player.GetPosition().Z - 5.0f);
                 bool bIsNear = (Vector3.Distance(item.GetPosition(), m_Player.GetPosition()) < 10.0f);
 
                 // The item is gone.
-                if (bIsNear || bIsBehing)
+                if (bIsNear || bIsBehind)
                 {
                     EItemType eItemType = item.GetItemType();
                     int iAddedPoints = 0;
@@ -1102,15 +1102,15 @@ namespace TalbeNor
             Vector2 leftThumbStick = gamePadState.ThumbSticks.Left;
             Vector2 rightThumbStick = gamePadState.ThumbSticks.Right;
 
-            // Invert the Y-Axix if necessary applying the user preferences.
-            float fInvertYAxix = 1.0f;
+            // Invert the Y-Axis if necessary applying the user preferences.
+            float fInvertYAxis = 1.0f;
 
             SignedInGamer gamer = Gamer.SignedInGamers[m_Player.m_PlayerIndex];
             if (gamer != null)
             {
                 if (gamer.GameDefaults.InvertYAxis == true)
                 {
-                    fInvertYAxix = -1.0f;
+                    fInvertYAxis = -1.0f;
                 }
             }
 
@@ -1126,7 +1126,7 @@ namespace TalbeNor
             {
                 // The Y button flips whatever the profile setting gives, so both together cancel
                 // out.
-                fInvertYAxix = (-fInvertYAxix);
+                fInvertYAxis = (-fInvertYAxis);
             }
 
             // Only one stick steers at a time; tilting both past the 0.1 deadzone gives no
@@ -1137,14 +1137,14 @@ namespace TalbeNor
                 // gives 0.25.
                 float fX = leftThumbStick.X * Math.Abs(leftThumbStick.X);
                 v3fAvatarForward.X += fX;
-                float fY = fInvertYAxix * (leftThumbStick.Y * Math.Abs(leftThumbStick.Y));
+                float fY = fInvertYAxis * (leftThumbStick.Y * Math.Abs(leftThumbStick.Y));
                 v3fAvatarForward.Y += -fY;
             }
             else if ((rightThumbStick.Length() > 0.1f) && (leftThumbStick.Length() <= 0.1f))
             {
                 float fX = rightThumbStick.X * Math.Abs(rightThumbStick.X);
                 v3fAvatarForward.X += fX;
-                float fY = fInvertYAxix * (rightThumbStick.Y * Math.Abs(rightThumbStick.Y));
+                float fY = fInvertYAxis * (rightThumbStick.Y * Math.Abs(rightThumbStick.Y));
                 v3fAvatarForward.Y += -fY;
             }
 
@@ -1310,7 +1310,7 @@ namespace TalbeNor
                     timecolor);
 
                 // The combo is shown as at least x1 even when it is 0.
-                int iScore = (m_iCombo <= 0 ? 1 : m_iCombo);
+                int iShownCombo = (m_iCombo <= 0 ? 1 : m_iCombo);
                 spriteBatch.DrawString(m_ScreenManager.Font, "Combo", new Vector2(titleSafeArea.Left, titleSafeArea.Top) +
                     (210.0f * Vector2.UnitY) + Vector2.One, Color.Black);
                 spriteBatch.DrawString(m_ScreenManager.Font, "Combo", new Vector2(titleSafeArea.Left, titleSafeArea.Top) +
@@ -1319,10 +1319,10 @@ namespace TalbeNor
                 // The combo text grows 2.5% per step, capped at three times size from combo 80.
                 float fScale = ((m_iCombo * 0.025f) + 1);
                 fScale = fScale < 3 ? fScale : 3;
-                spriteBatch.DrawString(m_ScreenManager.Font, "x" + iScore.ToString(),
+                spriteBatch.DrawString(m_ScreenManager.Font, "x" + iShownCombo.ToString(),
                     new Vector2(titleSafeArea.Left, titleSafeArea.Top) + (260.0f * Vector2.UnitY) + Vector2.One, Color.Black,
                     0.0f, Vector2.Zero, fScale, SpriteEffects.None, 0.0f);
-                spriteBatch.DrawString(m_ScreenManager.Font, "x" + iScore.ToString(),
+                spriteBatch.DrawString(m_ScreenManager.Font, "x" + iShownCombo.ToString(),
                     new Vector2(titleSafeArea.Left, titleSafeArea.Top) + (260.0f * Vector2.UnitY), Color.Blue,
                     0.0f, Vector2.Zero, fScale, SpriteEffects.None, 0.0f);
 

@@ -51,8 +51,8 @@ namespace TalbeNor {
             l_Properties[2] = 131313;
             l_Properties[3] = 797979;
 
-            HighscoreComponent m_Highscores = new HighscoreComponent(this, l_Properties, "AvatarFly");            
-            Components.Add(m_Highscores);
+            HighscoreComponent l_Highscores = new HighscoreComponent(this, l_Properties, "AvatarFly");            
+            Components.Add(l_Highscores);
         }
 
         /// <summary>

@@ -101,7 +101,7 @@ namespace TalbeNor
 
             spriteBatch.Begin();
 
-            Color backColor = new Color(Color.Black, TransitionAlpha);
+            Color textColor = new Color(Color.Black, TransitionAlpha);
 
             string message;
 
@@ -111,25 +111,25 @@ namespace TalbeNor
 
             // A fresh 3000-entry buffer is filled on every draw, and the returned count is taken
             // as the number of filled entries.
-            Highscore[] adScoreStruct = new Highscore[3000];
+            Highscore[] aHighscores = new Highscore[3000];
 
             // Number of entries in high score list
-            m_iNumScores = HighscoreComponent.Global.GetHighscores(adScoreStruct);
+            m_iNumScores = HighscoreComponent.Global.GetHighscores(aHighscores);
             // Integer division truncates toward zero: 0 scores give 1 page, 10 give 1, 11 give 2.
             m_iNumPages = 1 + (m_iNumScores - 1) / 10;
 
             // Highlighted group for score titles
-            backColor = new Color(Color.Yellow, TransitionAlpha);
-            Color titleColor = new Color(Color.Black, TransitionAlpha);
+            textColor = new Color(Color.Yellow, TransitionAlpha);
+            Color shadowColor = new Color(Color.Black, TransitionAlpha);
             if (m_iNumScores > 0)
             {
                 Vector2 titlepos = pos + Vector2.UnitX * 40.0f;
-                spriteBatch.DrawString(font, "Player", titlepos + Vector2.One, titleColor);
-                spriteBatch.DrawString(font, "Player", titlepos, backColor);
-                spriteBatch.DrawString(font, "Score", titlepos + Vector2.UnitX * (320.0f) + Vector2.One, titleColor);
-                spriteBatch.DrawString(font, "Score", titlepos + Vector2.UnitX * (320.0f), backColor);
-                spriteBatch.DrawString(font, "Level", titlepos + Vector2.UnitX * 450.0f + Vector2.One, titleColor);
-                spriteBatch.DrawString(font, "Level", titlepos + Vector2.UnitX * 450.0f, backColor);
+                spriteBatch.DrawString(font, "Player", titlepos + Vector2.One, shadowColor);
+                spriteBatch.DrawString(font, "Player", titlepos, textColor);
+                spriteBatch.DrawString(font, "Score", titlepos + Vector2.UnitX * (320.0f) + Vector2.One, shadowColor);
+                spriteBatch.DrawString(font, "Score", titlepos + Vector2.UnitX * (320.0f), textColor);
+                spriteBatch.DrawString(font, "Level", titlepos + Vector2.UnitX * 450.0f + Vector2.One, shadowColor);
+                spriteBatch.DrawString(font, "Level", titlepos + Vector2.UnitX * 450.0f, textColor);
             }
             pos += Vector2.UnitY * 40.0f;
             // Ten rows per page. The adjustment below reduces to iLastScore = m_iNumScores, so
@@ -139,9 +139,9 @@ namespace TalbeNor
                 iLastScore = (iFirstScore + 10) - (iLastScore - m_iNumScores);
             for (int i = iFirstScore; i < iLastScore; i++)
             {
-                titleColor = new Color(Color.White, TransitionAlpha);
-                message = adScoreStruct[i].Gamer;
-                backColor = new Color(Color.Black, TransitionAlpha);
+                shadowColor = new Color(Color.White, TransitionAlpha);
+                message = aHighscores[i].Gamer;
+                textColor = new Color(Color.Black, TransitionAlpha);
                 // Rows whose gamertag matches a signed-in gamer are shaded orange with the
                 // online-session privilege and violet without it. All other rows stay black.
                 bool bFound = false;
@@ -152,36 +152,36 @@ namespace TalbeNor
                         bFound = true;
                         if (Gamer.SignedInGamers[j].Privileges.AllowOnlineSessions)
                         {
-                            backColor = new Color(Color.Orange, TransitionAlpha);
+                            textColor = new Color(Color.Orange, TransitionAlpha);
                         }
                         else
                         {
-                            backColor = new Color(Color.Violet, TransitionAlpha);
+                            textColor = new Color(Color.Violet, TransitionAlpha);
                         }
                     }
                     // This sits outside the match test, so the shadow colour turns black on every
                     // row whenever any gamer is signed in. With no gamer signed in it stays white.
-                    titleColor = new Color(Color.Black, TransitionAlpha);
+                    shadowColor = new Color(Color.Black, TransitionAlpha);
                 }
                 message = (i + 1).ToString();
                 // Right-aligned at x + 20 by subtracting the measured width. The first draw is the
                 // one-pixel shadow.
-                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (20.0f - font.MeasureString(message).X) + Vector2.One, titleColor);
-                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (20.0f - font.MeasureString(message).X), backColor);
+                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (20.0f - font.MeasureString(message).X) + Vector2.One, shadowColor);
+                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (20.0f - font.MeasureString(message).X), textColor);
 
-                message = adScoreStruct[i].Gamer;
-                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (40.0f) + Vector2.One, titleColor);
-                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (40.0f), backColor);
+                message = aHighscores[i].Gamer;
+                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (40.0f) + Vector2.One, shadowColor);
+                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (40.0f), textColor);
 
-                message = adScoreStruct[i].Score.ToString();
+                message = aHighscores[i].Score.ToString();
                 // The score right-aligns at 430 and the level at 520; the gamertag above
                 // left-aligns at 40.
-                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (430.0f - font.MeasureString(message).X) + Vector2.One, titleColor);
-                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (430.0f - font.MeasureString(message).X), backColor);
+                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (430.0f - font.MeasureString(message).X) + Vector2.One, shadowColor);
+                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (430.0f - font.MeasureString(message).X), textColor);
 
-                message = adScoreStruct[i].Level.ToString();
-                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (520.0f - font.MeasureString(message).X) + Vector2.One, titleColor);
-                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (520.0f - font.MeasureString(message).X), backColor);
+                message = aHighscores[i].Level.ToString();
+                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (520.0f - font.MeasureString(message).X) + Vector2.One, shadowColor);
+                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (520.0f - font.MeasureString(message).X), textColor);
 
                 // 20 pixels per row, so a full page spans 200 pixels below the header.
                 pos += Vector2.UnitY * 20.0f;
@@ -197,10 +197,10 @@ namespace TalbeNor
                 // Arrows show only where paging is possible, giving "< > 2/3" on the middle of
                 // three pages.
                 message = message + (m_iCurrentPage + 1).ToString() + "/" + m_iNumPages.ToString();
-                backColor = new Color(Color.Black, TransitionAlpha);
-                titleColor = new Color(Color.White, TransitionAlpha);
-                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (540.0f - font.MeasureString(message).X) + Vector2.One, titleColor);
-                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (540.0f - font.MeasureString(message).X), backColor);
+                textColor = new Color(Color.Black, TransitionAlpha);
+                shadowColor = new Color(Color.White, TransitionAlpha);
+                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (540.0f - font.MeasureString(message).X) + Vector2.One, shadowColor);
+                spriteBatch.DrawString(font, message, pos + Vector2.UnitX * (540.0f - font.MeasureString(message).X), textColor);
             }
             else
             {

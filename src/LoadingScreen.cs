@@ -165,20 +165,20 @@ namespace TalbeNor
                 Vector2 textPosition = (viewportSize - textSize) / 2;
 
                 // All colours fade with the screen's TransitionAlpha.
-                Color backColor = new Color(0, 0, 0, TransitionAlpha);
-                Color textColor = new Color(255, 255, 255, TransitionAlpha);
-                Color White = new Color(Color.White, TransitionAlpha);
+                Color textColor = new Color(0, 0, 0, TransitionAlpha);
+                Color shadowColor = new Color(255, 255, 255, TransitionAlpha);
+                Color textureColor = new Color(Color.White, TransitionAlpha);
 
                 // Draw the text.
 
                 spriteBatch.Begin();
 
-                spriteBatch.Draw(m_backTexture, viewportSize / 2 - new Vector2(m_backTexture.Width, m_backTexture.Height) / 2, White);
+                spriteBatch.Draw(m_backTexture, viewportSize / 2 - new Vector2(m_backTexture.Width, m_backTexture.Height) / 2, textureColor);
 
                 // Drawn first and one pixel down-right, the white copy shows as an edge under the
                 // black text.
-                spriteBatch.DrawString(font, message, textPosition + Vector2.One, textColor);
-                spriteBatch.DrawString(font, message, textPosition, backColor);
+                spriteBatch.DrawString(font, message, textPosition + Vector2.One, shadowColor);
+                spriteBatch.DrawString(font, message, textPosition, textColor);
 
                 spriteBatch.End();
             }

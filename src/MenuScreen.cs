@@ -297,7 +297,7 @@ namespace TalbeNor
             spriteBatch.Begin();
 
             //Draw the back button - if applicable
-            float fTextDropShadow = 40;
+            float fLabelOffset = 40;
             // Prompts drop by up to 100 px during transitions.
             Vector2 vPosition = new Vector2(tSafeArea.Left+100, fMessagePosition+(fTransitionOffset * 100));
             if (m_bBackButtonEnabled == true)
@@ -308,7 +308,7 @@ namespace TalbeNor
                 origin = font.MeasureString("Back") / 2;
 
                 // Each label sits 40 px below its button glyph.
-                vPosition.Y += fTextDropShadow;
+                vPosition.Y += fLabelOffset;
                 spriteBatch.DrawString(font, "Back", vPosition + Vector2.One, new Color(0, 0, 0, TransitionAlpha), 0, origin, scaleSmall, SpriteEffects.None, 0);
                 spriteBatch.DrawString(font, "Back", vPosition, color, 0, origin, scaleSmall, SpriteEffects.None, 0);
             }
@@ -326,7 +326,7 @@ namespace TalbeNor
 
                 origin = font.MeasureString("Select") / 2;
 
-                vPosition.Y += fTextDropShadow;
+                vPosition.Y += fLabelOffset;
                 spriteBatch.DrawString(font, "Select", vPosition + Vector2.One, new Color(0, 0, 0, TransitionAlpha), 0, origin, scaleSmall, SpriteEffects.None, 0);
                 spriteBatch.DrawString(font, "Select", vPosition, color, 0, origin, scaleSmall, SpriteEffects.None, 0);
             }
@@ -341,12 +341,12 @@ namespace TalbeNor
 
                 // Ensure enough room for the listing
                 origin = fontButtons.MeasureString("&") / 2f;
-                vPosition.Y = viewport.TitleSafeArea.Bottom - fTextDropShadow - (origin.Y / 2.0f);
+                vPosition.Y = viewport.TitleSafeArea.Bottom - fLabelOffset - (origin.Y / 2.0f);
 
                 spriteBatch.DrawString(fontButtons, "&", vPosition, color, 0, origin, scale, SpriteEffects.None, 0);
 
                 origin = font.MeasureString(message) / 2f;
-                vPosition.Y = vPosition.Y + fTextDropShadow;
+                vPosition.Y = vPosition.Y + fLabelOffset;
 
                 spriteBatch.DrawString(font, message, vPosition + Vector2.One, new Color(0, 0, 0, TransitionAlpha), 0, origin, scaleSmall, SpriteEffects.None, 0);
                 spriteBatch.DrawString(font, message, vPosition, color, 0, origin, scaleSmall, SpriteEffects.None, 0);

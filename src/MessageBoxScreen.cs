@@ -149,7 +149,7 @@ namespace TalbeNor
 
             // Fade the text to match the fading background.
             Color fontColor = new Color(0, 0, 0, TransitionAlpha);
-		Color fontColor2 = new Color(255, 255, 255, TransitionAlpha);
+		Color shadowColor = new Color(255, 255, 255, TransitionAlpha);
             Color textureColor = new Color(Color.White, TransitionAlpha);
 
             spriteBatch.Begin();
@@ -158,7 +158,7 @@ namespace TalbeNor
             spriteBatch.Draw(backTexture, (viewportSize / 2) - new Vector2(backTexture.Width, backTexture.Height) / 2, textureColor);
             // A white copy one pixel down and right is drawn first, so the black text on top gets
             // a light shadow.
-            spriteBatch.DrawString(font, message, textPosition + Vector2.One, fontColor2);            
+            spriteBatch.DrawString(font, message, textPosition + Vector2.One, shadowColor);            
             spriteBatch.DrawString(font, message, textPosition, fontColor);
             
            
