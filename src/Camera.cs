@@ -94,7 +94,6 @@ namespace TalbeNor
 
             m_ProjMatrix = Matrix.Identity;
             m_ViewMatrix = Matrix.Identity;
-            m_ProjMatrix = Matrix.Identity;
 
             // Set the default camera type
             m_eCameraType = ECameraType.CAMERA_TYPE_WAYPOINT;

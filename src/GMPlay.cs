@@ -500,7 +500,7 @@ namespace TalbeNor
                     // The shrink is capped at 40, so the smallest scale is 0.50
                     // (Next(50,100)/100); the pass radius is 5 times the scale.
                     int iValueLimit = (m_iCurrentLevel < 40 ? m_iCurrentLevel : 40);
-                    ring.Scale = (float)(m_Random.Next(90 - iValueLimit, 100) / 100.0f);
+                    ring.Scale = m_Random.Next(90 - iValueLimit, 100) / 100.0f;
                     lightRing.Scale = ring.Scale;
                 }
             }
@@ -583,7 +583,7 @@ namespace TalbeNor
             // where ring checks begin.
             m_Player.Spawn(m_aRings[0].Position + 500.0f * Vector3.UnitZ);
             // A new game gets 30 seconds; levels and rings add more.
-            m_fTimeLeft = 30.0f + 0.0f;
+            m_fTimeLeft = 30.0f;
 
             m_iCurrentLevelRingsAchieved = 0;
             // Level starts at 1 here, though Init set 0; the camera offsets scale from level 1.
@@ -668,8 +668,7 @@ namespace TalbeNor
             }
             else // Time out!
             {
-                Vector3 v3fRotTarget = m_Player.GetRotation();
-                v3fRotTarget = Vector3.Lerp(m_Player.GetRotation(), m_v3fWavingRotation, 0.5f);
+                Vector3 v3fRotTarget = Vector3.Lerp(m_Player.GetRotation(), m_v3fWavingRotation, 0.5f);
                 m_Player.SetRotation(v3fRotTarget);
 
                 m_Player.GetAvatar().Velocity = Vector3.Lerp(m_Player.GetAvatar().Velocity,
@@ -1063,7 +1062,7 @@ namespace TalbeNor
                 }
                 else
                 {
-                    // Updat the item.
+                    // Update the item.
                     item.Update(fElapsedSec);
                 }
             }
@@ -1195,8 +1194,8 @@ namespace TalbeNor
             }
             else
             {
-                m_Player.SetRotation(m_Player.GetRotation() - Vector3.UnitZ * (float)0);
-                m_Player.SetRotation(m_Player.GetRotation() + Vector3.UnitX * (float)0);
+                m_Player.SetRotation(m_Player.GetRotation() - Vector3.UnitZ * 0.0f);
+                m_Player.SetRotation(m_Player.GetRotation() + Vector3.UnitX * 0.0f);
             }
         }
 
@@ -1254,8 +1253,7 @@ namespace TalbeNor
                 {
                     string strText = "Get Full Game";
 
-                    Rectangle titleArea = m_Viewport.TitleSafeArea;
-                    Vector2 v2fPosition = new Vector2(titleArea.Left + 100, titleArea.Bottom - 100);
+                    Vector2 v2fPosition = new Vector2(titleSafeArea.Left + 100, titleSafeArea.Bottom - 100);
 
                     float fMarginToBottom = 30.0f;
                     Color color = Color.White;

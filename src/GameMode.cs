@@ -146,7 +146,7 @@ namespace TalbeNor
             for (int i = 0; i < m_aIslands.Capacity; ++i)
             {
                 SceneObject o = m_World.AddSceneObject("Isla" + i.ToString(), "Models\\Islands\\isla" + m_Random.Next(1, 8), new Vector3(m_Random.Next(-m_iRadiusIslands, m_iRadiusIslands),
-                    (int)0.0f, (int)(-i * 100)));
+                    0.0f, -i * 100));
                 o.Rotation = new Vector3(0, MathHelper.ToRadians(359 * (float)m_Random.NextDouble()), 0);
                 m_aIslands.Add(o);
             }

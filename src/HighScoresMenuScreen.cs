@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
-using TalbeNor;
 
 namespace TalbeNor
 {
@@ -106,7 +105,6 @@ namespace TalbeNor
             string message;
 
             Vector2 pos = new Vector2(titleSafeArea.Center.X - 280, titleSafeArea.Top + 240);
-            Rectangle Bounds = new Rectangle((int)(pos.X - 30), (int)pos.Y, 600, 300);
             spriteBatch.Draw(m_Table, new Vector2(pos.X - 80, pos.Y - 10), new Color(Color.White, TransitionAlpha));
 
             // A fresh 3000-entry buffer is filled on every draw, and the returned count is taken

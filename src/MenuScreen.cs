@@ -287,8 +287,7 @@ namespace TalbeNor
             float pulsate = (float)Math.Sin(time * 6) + 1;
             // Measured from the title-safe area so prompts stay visible on screens that crop the
             // edges.
-            float bottom = tSafeArea.Bottom - 100;
-            float fMessagePosition = bottom;
+            float fMessagePosition = tSafeArea.Bottom - 100;
             float scale = 0.5f + pulsate * 0.05f;
             float scaleSmall = 0.75f;
             Vector2 origin;

@@ -146,9 +146,8 @@ namespace TalbeNor
         {
             /// No frills loading and setting of shader parameters    
             oceanEffect.CurrentTechnique = oceanEffect.Techniques["Water"];
-            Matrix tworld = Matrix.Identity;
             // Move the origin along with the camera depth
-            tworld = Matrix.CreateTranslation(new Vector3(0, 0, cam.Position.Z));
+            Matrix tworld = Matrix.CreateTranslation(new Vector3(0, 0, cam.Position.Z));
 
 
             // The translation follows only the camera's Z. The plane stays centred on X = 0

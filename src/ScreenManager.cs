@@ -284,7 +284,7 @@ namespace TalbeNor
             m_eStereoFormat += 1;
 
             // Wrap around if we reach the end of the enumeration.
-            if ((int)m_eStereoFormat >= (int)ECameraStereoFormat.STEREO_MAX_FORMATS)
+            if (m_eStereoFormat >= ECameraStereoFormat.STEREO_MAX_FORMATS)
                 m_eStereoFormat = ECameraStereoFormat.STEREO_ANAGLYPH;
         }
 
@@ -470,8 +470,7 @@ namespace TalbeNor
                             // Combine the buffer into a single back buffer using texturing and a special shader.
                             // Draw a full-screen quad textured with render target at mid-depth.
                             // Use a custom effect for interlacing fields
-                            RenderTarget2D rt1 = m_RenderTarget2;
-                            DrawQuad(rt1.GetTexture(), currentEffect, ECameraStereoPass.STEREO_PASS_NONE, m_eStereoFormat);
+                            DrawQuad(m_RenderTarget2.GetTexture(), currentEffect, ECameraStereoPass.STEREO_PASS_NONE, m_eStereoFormat);
                         }
                         break;
                 }

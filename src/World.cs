@@ -159,7 +159,6 @@ namespace TalbeNor
             Model loadModel = m_Content.Load<Model>(sFile);
             bReturn = (loadModel != null);
             SceneObject so = new SceneObject();
-            Matrix matRot = Matrix.Identity;
             if ( bReturn )
             {
                 bReturn = so.Init( this, sName, loadModel );
@@ -301,7 +300,6 @@ namespace TalbeNor
             Model loadModel = m_Content.Load<Model>(sFile);
             bReturn = (loadModel != null);
             SceneObject so = new SceneObject();
-            Matrix matRot = Matrix.Identity;
             if ( bReturn )
             {
                 bReturn = so.Init( this, sName, loadModel );
@@ -310,7 +308,6 @@ namespace TalbeNor
             {
                 so.Position = vPos;
                 m_aSceneObjects.Add( so );
-                Matrix matTemp = Matrix.CreateTranslation(vPos);
             }
             if ( !bReturn )
             {
