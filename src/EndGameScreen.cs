@@ -159,7 +159,7 @@ namespace TalbeNor
             // pulses.
             textOrigin = fontButtons.MeasureString("'") / 2f;
             // The glyph sits 40 pixels plus a quarter of its height above the safe-area bottom.
-            // Line 150 puts Continue 40 pixels lower, a quarter glyph height above that bottom.
+            // Continue goes 40 pixels lower, a quarter glyph height above that bottom.
             textPosition.Y = safe_rect.Bottom - (p_height) - (textOrigin.Y / 2);
 
 

@@ -47,7 +47,7 @@ namespace TalbeNor
         // The base value for the Y-radius of the rings.
         private int m_iBaseRingsY;
 
-        // The base value for the X-radius of the rings.
+        // The Y-radius of the rings around the base Y.
         private int m_iRadiusRingsY;
 
 		// To give points
